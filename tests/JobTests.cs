@@ -20,6 +20,7 @@ public class JobTests : IDisposable
 
 	Player Start(string catalogue, int theme_index = 0)
 	{
+		// The frames hold this pool thread; the server and downloads need others.
 		ThreadPool.SetMinThreads(8, 8);
 		File.WriteAllText(Path.Combine(folder, "catalogue.tsv"), catalogue);
 		File.WriteAllBytes(Path.Combine(Directory.CreateDirectory(Path.Combine(folder, "media")).FullName, "A tone.mp3"), tone);
