@@ -222,12 +222,11 @@ namespace UnityEngine
 
 	public class MonoBehaviour : Component
 	{
-		public Coroutine StartCoroutine(IEnumerator routine)
+		public void StartCoroutine(IEnumerator routine)
 		{
 			Coroutine coroutine = new Coroutine { owner = this, routine = routine };
 			Engine.coroutines.Add(coroutine);
 			coroutine.Step();
-			return coroutine;
 		}
 
 		public void StopAllCoroutines()
@@ -305,12 +304,12 @@ namespace UnityEngine
 	{
 		public float r, g, b, a;
 
-		public Color(float r, float g, float b, float a = 1.0f)
+		public Color(float r, float g, float b)
 		{
 			this.r = r;
 			this.g = g;
 			this.b = b;
-			this.a = a;
+			a = 1.0f;
 		}
 	}
 

@@ -57,21 +57,20 @@ public class JobTests : IDisposable
 		server.Close();
 	}
 
-	[Theory]
-	[InlineData(0, "13", 2)]
-	[InlineData(1, "14", 3)]
-	public void StartLoadsTheListOfTheThemesApp(int theme_index, string app_id, int count)
+	[Fact]
+	public void StartLoadsTheListOfTheThemesApp()
 	{
-		Player player = Start(Rows("13", 2) + Rows("14", 3), theme_index);
+		Player player = Start(Rows("13", 2) + Rows("14", 3));
 		string screen = player.Command("ringtones");
-		Assert.Contains($"  1. Song {app_id}.1 - Artist 1 | About 1 |", screen);
-		Assert.Contains($"  {count}. Song {app_id}.{count} - ", screen);
+		Assert.Contains("  1. Song 13.1 - Artist 1 | About 1 |", screen);
+		Assert.Contains("  2. Song 13.2 - Artist 2 | About 2 |", screen);
+		Assert.DoesNotContain("  3. ", screen);
 	}
 
 	[Fact]
 	public void EnactThemeGivesTheSceneTheThemesLook()
 	{
-		Player player = Start(Rows("14", 1), 1);
+		Player player = Start(Rows("13", 2) + Rows("14", 1), 1);
 		ThemeRules rules = player.theme_rules;
 		ThemeDefinition theme = rules.themes[1];
 		Assert.Equal(theme.headers, rules.headers[0].color);
@@ -81,6 +80,7 @@ public class JobTests : IDisposable
 		Assert.Equal(theme.selected_color, rules.selected_color_buttons[0].colors.pressedColor);
 		Assert.Equal(theme.progress_color, rules.playing_circle_color.color);
 		Assert.Equal("14", player.main_logic.app_id);
+		Assert.Equal("Song 14.1", player.main_logic.songs.Single().name);
 	}
 
 	[Fact]
