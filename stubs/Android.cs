@@ -58,7 +58,6 @@ namespace android.os
 
 		public static java.io.File getExternalStorageDirectory()
 		{
-			Directory.CreateDirectory(Path.Combine(storage, "media"));
 			return new java.io.File(storage);
 		}
 	}

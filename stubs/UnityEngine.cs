@@ -166,6 +166,7 @@ namespace UnityEngine
 		public void SetActive(bool value)
 		{
 			activeSelf = value;
+			Engine.coroutines.RemoveAll(coroutine => !coroutine.owner.gameObject.activeInHierarchy);
 		}
 
 		public static GameObject Find(string name)

@@ -156,6 +156,8 @@ public class JobTests : IDisposable
 		player.Command("ringtones");
 		player.Command("play 1");
 		Assert.Contains("404 Not Found\n", log.ToString());
+		Assert.Null(player.main_logic.songs[0].clip);
+		Assert.False(File.Exists(Path.Combine(folder, "data", "0.mp3")));
 		Assert.StartsWith("[main menu]", player.Command("back"));
 	}
 
@@ -166,10 +168,10 @@ public class JobTests : IDisposable
 		player.Command("ringtones");
 		player.main_logic.songs[0].cell.UseClicked();
 		Assert.All(player.use_canvas.buttons, button => Assert.False(button.interactable));
-		player.Command("wait");
-		Assert.All(player.use_canvas.buttons, button => Assert.True(button.interactable));
 		Assert.StartsWith("[song list]", player.Command("escape"));
 		Assert.False(player.use_canvas.gameObject.activeSelf);
+		player.Command("use 1");
+		Assert.All(player.use_canvas.buttons, button => Assert.True(button.interactable));
 	}
 
 	[Theory]

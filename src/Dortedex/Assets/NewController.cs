@@ -245,6 +245,7 @@ public class MainLogic : MonoBehaviour
 				if (www.error != null)
 				{
 					Debug.Log (www.error);
+					yield break;
 				}
 
 				songs[song_index].clip = www.GetAudioClip(false, true, AudioType.MPEG);

@@ -21,7 +21,7 @@ PathHelper(clip, _Type, _activityObject, Extension,song_index));
         string mountState = jc.GetStatic<string>("MEDIA_REMOVED");
         
         if(state.Equals(mountState)){
-            gallaryDir = "mnt/emmc/";
+            gallaryDir = "/mnt/emmc";
         }else{
            AndroidJavaObject jo = jc.CallStatic<AndroidJavaObject>("getExternalStorageDirectory");
            string sdcardPath = jo.Call<string>("getCanonicalPath");
@@ -31,6 +31,7 @@ PathHelper(clip, _Type, _activityObject, Extension,song_index));
         
 
         gallaryDir=gallaryDir+"/media/";  
+        System.IO.Directory.CreateDirectory(gallaryDir);
 
         string filename = clip.name + DateTime.Now.ToString("MM-dd-yy_hh-mm-ss") + Extension;
         string filepath = System.IO.Path.Combine(gallaryDir, filename);

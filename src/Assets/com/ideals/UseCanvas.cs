@@ -35,8 +35,8 @@ public class UseCanvas : MonoBehaviour
 		if (song.clip == null)
 		{
 			Debug.Log("song is null");
-			StartCoroutine(WaitForSong());
 		}
+		StartCoroutine(WaitForSong());
 	}
 	
 	IEnumerator WaitForSong()
