@@ -285,10 +285,10 @@ public class MainLogic : MonoBehaviour
 		
 		for (int i = 0; i < data_list.Count; i++)
 		{
-			IDictionary temp_ball_dict = data_list[i] as IDictionary;
+			IDictionary song_dict = data_list[i] as IDictionary;
 			
 			
-			IList temp_data_list = (IList)(temp_ball_dict["data"]);
+			IList temp_data_list = (IList)(song_dict["data"]);
 				
 			Song song = new Song();
 				

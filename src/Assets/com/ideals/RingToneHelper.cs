@@ -18,9 +18,9 @@ PathHelper(clip, _Type, _activityObject, Extension,song_index));
         
         AndroidJavaClass jc = new AndroidJavaClass("android.os.Environment");
         string state = jc.CallStatic<string>("getExternalStorageState");
-        string mountState = jc.GetStatic<string>("MEDIA_REMOVED");
+        string removedState = jc.GetStatic<string>("MEDIA_REMOVED");
         
-        if(state.Equals(mountState)){
+        if(state.Equals(removedState)){
             gallaryDir = "/mnt/emmc";
         }else{
            AndroidJavaObject jo = jc.CallStatic<AndroidJavaObject>("getExternalStorageDirectory");
